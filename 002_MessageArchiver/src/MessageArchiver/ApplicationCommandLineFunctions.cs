@@ -74,7 +74,7 @@ namespace MessageArchiver
             }
             else
             {
-                pData = pCommandLine.Substring(i + pChunkName.Length + 1, j - i - pChunkName.Length - 1);
+                pData = pCommandLine.Substring(i + pChunkName.Length + 2, j - i - pChunkName.Length - 2);
             }
             return true;
         }

@@ -31,7 +31,7 @@ namespace MessageArchiver
             }
             foreach (string fName in pLocalFileNames)
             {
-                if(!File.Exists(fName))
+                if(!File.Exists(fName) && !Directory.Exists(fName))
                 {
                     Calranex.Utility.Logger.Log("(error) file name for ZIP inclusion passed into CompressFilesToZIP on CompressedFiles is not found:" + fName, true, true, false, false, false, false, false);
                     return false;

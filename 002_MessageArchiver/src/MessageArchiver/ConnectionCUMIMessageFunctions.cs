@@ -124,7 +124,7 @@ namespace MessageArchiver
 
             _messageQueue = new ConcurrentQueue<MessageDetail>();
 
-            _messagesProcessed = 1;
+            _messagesProcessed = 0;
             FinishedProcessingMessages = true;
         }
 
