@@ -1,0 +1,7 @@
+namespace MessageArchiver
+{
+    enum ReturnValue
+    {
+        Canceled
+    }
+}
