@@ -20,7 +20,12 @@ namespace Calranex.Unity.Connection
             StartPosition = FormStartPosition.CenterScreen;
             Controls.Add(new Label { Text = "Fetching data, please wait...", Dock = DockStyle.Fill, TextAlign = ContentAlignment.MiddleCenter });
             Controls.Add(new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Dock = DockStyle.Bottom });
-            _closeTimer.Tick += (sender, e) => { if (_fetchFinished) DialogResult = DialogResult.OK; };
+            _closeTimer.Tick += (sender, e) =>
+            {
+                if (!_fetchFinished) return;
+                _fetchFinished = false;
+                DialogResult = DialogResult.OK;
+            };
             Disposed += (sender, e) => _closeTimer.Dispose();
         }
 
@@ -32,16 +37,19 @@ namespace Calranex.Unity.Connection
             _fetchFinished = true;
         }
 
+        /// <summary>
+        /// Close only marks the fetch as ended, which is safe from any thread, so the fetch's thread need not invoke
+        /// it on the form's thread (under Mono, a call invoked there before the dialog shows never runs)
+        /// </summary>
+        public new bool InvokeRequired
+        {
+            get { return false; }
+        }
+
         protected override void OnVisibleChanged(EventArgs e)
         {
             base.OnVisibleChanged(e);
             _closeTimer.Enabled = Visible;
-        }
-
-        protected override void OnFormClosed(FormClosedEventArgs e)
-        {
-            _fetchFinished = false;
-            base.OnFormClosed(e);
         }
     }
 }
