@@ -22,8 +22,16 @@ namespace MessageArchiver.Tests
             Chilkat.LicensedComponent.TestLicence = true;
         }
 
+        private bool _workerStarted;
+
         public void Dispose()
         {
+            if (_workerStarted)
+            {
+                // a worker ends only on a cancelation, which it sees after its 2 s pause
+                GlobalItems.UserCancelationRequested = true;
+                Thread.Sleep(2500);
+            }
             Chilkat.LicensedComponent.TestLicence = false;
             GlobalItems.UserCancelationRequested = false;
             Directory.Delete(_folder, true);
@@ -52,6 +60,7 @@ namespace MessageArchiver.Tests
             var testContext = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(null);
             functions.StartProcessingMessages();
+            _workerStarted = true;
             SynchronizationContext.SetSynchronizationContext(testContext);
             for (int i = 0; i < 300 && !(functions.FinishedProcessingMessages && (functions.IsMessageQueueEmpty() || GlobalItems.UserCancelationRequested)); i++)
             {
