@@ -31,8 +31,9 @@ namespace Chilkat
         private string _password;
         private int _compressionLevel = 6;
 
+        /// <summary>4 is WinZip AES, with a key of EncryptKeyLength bits (128 or 256)</summary>
         public int Encryption { get; set; }
-        public bool PasswordProtect { get; set; }
+        public int EncryptKeyLength { get; set; } = 128;
         public string TempDir { get; set; }
 
         public void SetPassword(string pPassword) => _password = pPassword;
@@ -43,10 +44,10 @@ namespace Chilkat
             _zipFile?.Dispose();
             _zipPath = pZipPath;
             _zipFile = new ZipFile { CompressionLevel = (Ionic.Zlib.CompressionLevel)_compressionLevel, TempFileFolder = TempDir };
-            if (PasswordProtect && Encryption == 0)
+            if (Encryption == 4)
             {
                 _zipFile.Password = _password;
-                _zipFile.Encryption = EncryptionAlgorithm.PkzipWeak;
+                _zipFile.Encryption = EncryptKeyLength == 256 ? EncryptionAlgorithm.WinZipAes256 : EncryptionAlgorithm.WinZipAes128;
             }
             return true;
         }

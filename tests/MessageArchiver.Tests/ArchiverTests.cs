@@ -192,6 +192,7 @@ namespace MessageArchiver.Tests
                 using (var archive = ZipFile.Read(zip))
                 {
                     Assert.Equal(new[] { "a.eml", "sub/b.eml" }, archive.Entries.Where(e => !e.IsDirectory).Select(e => e.FileName).OrderBy(n => n));
+                    Assert.Equal(EncryptionAlgorithm.WinZipAes256, archive["a.eml"].Encryption);
                     Assert.Throws<BadPasswordException>(() => archive["a.eml"].Extract(new MemoryStream()));
                     var content = new MemoryStream();
                     archive["sub/b.eml"].ExtractWithPassword(content, "secret");
@@ -222,6 +223,10 @@ namespace MessageArchiver.Tests
             string file = Path.Combine(_folder, "a.wav");
             File.WriteAllBytes(file, new byte[] { 0x52, 0x49, 0x46, 0x46 });
             Assert.Equal("unknown/unknown", FileMimeType.GetMimeFromFile(file));
+            using (File.OpenRead(file))
+            {
+                Assert.Equal("unknown/unknown", FileMimeType.GetMimeFromFile(file));
+            }
             Assert.Throws<FileNotFoundException>(() => FileMimeType.GetMimeFromFile(file + ".missing"));
         }
     }

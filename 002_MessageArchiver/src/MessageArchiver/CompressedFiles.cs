@@ -79,8 +79,8 @@ namespace MessageArchiver
                 if (!String.IsNullOrEmpty(pPassword))
                 {
                     //14 January 2015 - password protection option
-                    compressedZipFile.Encryption = 0;
-                    compressedZipFile.PasswordProtect = true;
+                    compressedZipFile.Encryption = 4;
+                    compressedZipFile.EncryptKeyLength = 256;
                     compressedZipFile.SetPassword(pPassword);
                 }
 

@@ -356,18 +356,21 @@ namespace MessageArchiver
             if(!mMime.UnlockComponent("CHILKAT_MIME_UNLOCK_CODE_PLACEHOLDER"))
             {
                 Calranex.Utility.Logger.Log("(error) failed to unlock 3rd part MIME component in ProcessMessage on ConnectionCUMIMessageFunctions:" + mMime.LastErrorText);
+                mMime.Dispose();
                 return false;
             }
 
             if (string.IsNullOrEmpty(pPathToWavFile) || !File.Exists(pPathToWavFile))
             {
                 Calranex.Utility.Logger.Log("(error) invalid WAV path passed to ConstructElmFileForNewMessage on ConnectionCUMIMessageFunctions.cs:" + pPathToWavFile);
+                mMime.Dispose();
                 return false;
             }
 
             if (!mMime.SetBodyFromFile(pPathToWavFile))
             {
                 Calranex.Utility.Logger.Log(string.Format("(error) failed to load mime body from WAV in ConstructElmFileForNewMessage on ConnectionCUMIMessageFunctions.cs. Wav={0}, error={1}", pPathToWavFile, mMime.LastErrorText));
+                mMime.Dispose();
                 return false;
             }
 

@@ -14,7 +14,7 @@ namespace Calranex.Utility
                                                     uint cbSize,
                                                     [MarshalAs(UnmanagedType.LPStr)] String pwzMimeProposed,
                                                     uint dwMimeFlags,
-                                                    out uint ppwzMimeOut,
+                                                    out IntPtr ppwzMimeOut,
                                                     uint dwReserverd
                                                     );
 
@@ -25,21 +25,24 @@ namespace Calranex.Utility
                 throw new FileNotFoundException(filename + " not found");
             }
             byte[] buffer = new byte[256];
-            using (var fs = new FileStream(filename, FileMode.Open))
+            using (var fs = new FileStream(filename, FileMode.Open, FileAccess.Read))
             {
                 if (fs.Length >= 256)
                 {
                     fs.Read(buffer, 0, 256);
                 }else
                 {
+                    Array.Resize(ref buffer, (int)fs.Length);
                     fs.Read(buffer, 0, (int)fs.Length);
                 }
             }
             try
             {
-                uint mimetype;
-                FindMimeFromData(0, null, buffer, 256, null, 0, out mimetype, 0);
-                IntPtr mimeTypePtr = new IntPtr(mimetype);
+                IntPtr mimeTypePtr;
+                if (FindMimeFromData(0, null, buffer, (uint)buffer.Length, null, 0, out mimeTypePtr, 0) != 0)
+                {
+                    return "unknown/unknown";
+                }
                 string ret = Marshal.PtrToStringUni(mimeTypePtr);
                 Marshal.FreeCoTaskMem(mimeTypePtr);
                 return ret;
