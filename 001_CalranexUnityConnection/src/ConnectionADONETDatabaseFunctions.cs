@@ -419,7 +419,7 @@ namespace Calranex.Unity.Connection
                     returnList.Add("GuestID");
                     break;
                 case "tbl_installedlanguage":
-                case "vw+installedlanguage":
+                case "vw_installedlanguage":
                     returnList.Add("LanguageCode");
                     returnList.Add("LanguageType");
                     break;
@@ -477,7 +477,7 @@ namespace Calranex.Unity.Connection
                 case "vw_schedulesetmembermap":
                     returnList.Add("ScheduleSetObjectID");
                     break;
-                case "tbl_schmainformation":
+                case "tbl_schemainformation":
                 case "vw_schemainformation":
                     returnList.Add("product");
                     break;
@@ -892,8 +892,8 @@ namespace Calranex.Unity.Connection
                     case IfxType.Integer:
                     case IfxType.BigInt:
                         //integer value - check for a value of empty or 0 for functionality
-                        int iValue;
-                        if (!int.TryParse(pValue.Trim(), out iValue))
+                        long iValue;
+                        if (!long.TryParse(pValue.Trim(), out iValue))
                         {
                             if (Debugger.IsAttached) { Debugger.Break(); }
                             Logger.Log("(error) Invalid integer value passed into AddCommandParam - strValue=" + pValue + ", Param name=" + pParamName, true, true);
@@ -1103,6 +1103,7 @@ namespace Calranex.Unity.Connection
                 {
                     Logger.Log("(error) Could not get lock to db access in CallStoredProc");
                     returnValue.ErrorDetails = "Could not get lock for db access";
+                    returnValue.Successful = false;
                     return returnValue;
                 }
                 _lockCountProc++;
@@ -1127,6 +1128,7 @@ namespace Calranex.Unity.Connection
                                 "(warning) the PIN for the subscriber password matches a previous PIN for this user - the authentication rules do not allow for this, PIN has not been reset.  Informix return=" + e.Message;
                             returnValue.SqlQuery = GetFullSQLQueryWithParams(pExecuteString, _command);
                             //do no error dumping for that 
+                            return returnValue;
                         }
                         else
                         {
@@ -1192,8 +1194,11 @@ namespace Calranex.Unity.Connection
                     }
                     dataReader.Close();
                 }
-                catch
+                catch (Exception e)
                 {
+                    returnValue.Successful = false;
+                    returnValue.ErrorDetails = "(error) in CallStoredProc fetching return value from stored procedure: " + e.Message;
+                    dataReader?.Close();
                 }
                 finally
                 {
@@ -1297,6 +1302,7 @@ namespace Calranex.Unity.Connection
                 {
                     Logger.Log("(error) Could not get lock to db access in CallStoredProc");
                     returnValue.ErrorDetails = "Could not get lock for db access";
+                    returnValue.Successful = false;
                     return returnValue;
                 }
                 _lockCountProc++;
@@ -1626,7 +1632,7 @@ namespace Calranex.Unity.Connection
             }
             try
             {
-                _command.ExecuteReader();
+                _command.ExecuteReader().Close();
                 return true;
             }
             catch (Exception e)
@@ -2113,6 +2119,7 @@ namespace Calranex.Unity.Connection
             {
                 Logger.Log("(error) Could not get lock for DB access in FillDataReader");
                 returnValue.ErrorDetails = "Timed out waiting for DB lock to free";
+                returnValue.Successful = false;
                 return returnValue;
             }
             _lockCountCommand++;
@@ -2169,6 +2176,8 @@ namespace Calranex.Unity.Connection
             }
             catch (Exception e)
             {
+                returnValue.Successful = false;
+                returnValue.ErrorDetails = e.Message;
                 Logger.Log("(error) in FillDataReader on ConnectionOBECDatabaseFunctions:" + e.Message, true, true);
                 CycleDatabaseConnection();
             }
@@ -2217,7 +2226,7 @@ namespace Calranex.Unity.Connection
                     {
                         returnValue.ErrorDetails = e.Message;
                         returnValue.Successful = false;
-                        returnValue.SqlQuery = GetFullSQLQueryWithParams(pQueryString, _command);
+                        returnValue.SqlQuery = GetFullSQLQueryWithParams(pQueryString, adapter);
                         Logger.Log("(error) in FillDataSetBlocking on ConnectionOBECDatabaseFunctions:" + e.Message, true, true);
                         CycleDatabaseConnection();
                         return returnValue;
@@ -2257,6 +2266,7 @@ namespace Calranex.Unity.Connection
             {
                 Logger.Log("(error) Could not get lock for database access in FillDataTableBlocking");
                 returnValue.ErrorDetails = "Timed out waiting for DB lock to free";
+                returnValue.Successful = false;
                 return returnValue;
             }
             _lockCountCommand++;
@@ -2267,7 +2277,7 @@ namespace Calranex.Unity.Connection
                 foreach (var param in pParams)
                 {
                     var tmpParam = new IfxParameter();
-                    if (param.GetType() == typeof(string))
+                    if (param == null || param.GetType() == typeof(string))
                     {
                         tmpParam.IfxType = IfxType.NVarChar;
                         tmpParam.Value = param;
@@ -2289,7 +2299,7 @@ namespace Calranex.Unity.Connection
                     {
                         returnValue.ErrorDetails = e.Message;
                         returnValue.Successful = false;
-                        returnValue.SqlQuery = GetFullSQLQueryWithParams(pQueryString, _command);
+                        returnValue.SqlQuery = GetFullSQLQueryWithParams(pQueryString, comm);
                         Logger.Log("(error) in FillDataSetBlocking on ConnectionOBECDatabaseFunctions:" + e.Message, true, true);
                         CycleDatabaseConnection();
                         return returnValue;
@@ -2341,7 +2351,7 @@ namespace Calranex.Unity.Connection
         public bool FillDataSetSortedColumnNamesBackground(string pTableName, string pTableId, out DataSet pDataSet)
         {
             pDataSet = new DataSet();
-            _backgroundDataSet.Clear();
+            _backgroundDataSet?.Clear();
             using (CancellationTokenSource tokenSource = new CancellationTokenSource())
             {
                 _backgroundTask = Task.Factory.StartNew(() =>
@@ -2570,7 +2580,7 @@ namespace Calranex.Unity.Connection
                     break;
                 case ObjectsTypesWithExtensions.Location:
                     retVal = "[Location] ";
-                    queryString = "SELECT DisplayName, DTMFAccessId FROM vw_Contact WHERE ObjectId=?";
+                    queryString = "SELECT DisplayName, DTMFAccessId FROM vw_Location WHERE ObjectId=?";
                     break;
                 default:
                     Logger.Log("(error) invalid object type passed to GetObjectDescription:" + pObjectType, true, true);

@@ -71,6 +71,16 @@ namespace MessageArchiver.Tests
             Assert.True(_db.FillDataTableBlocking("SELECT Alias FROM vw_Alias WHERE Object_GlobalUserObjectId=? AND 1=?", out table, true, "user-1", 1).Successful);
             Assert.Equal("jsmith", table.Rows[0][0]);
             Assert.False(_db.FillDataTableBlocking("SELECT * FROM no_such_table", out table).Successful);
+            Assert.True(_db.FillDataTableBlocking("SELECT Alias FROM vw_Alias WHERE Object_GlobalUserObjectId=?", out table, false, new object[] { null }).Successful);
+            Assert.Empty(table.Rows);
+
+            // a query that waits longer than the lock's 20 s fails
+            var slowQuery = new Thread(() => _db.FillDataTableBlocking("SELECT 1 FROM pg_sleep(22)", out _));
+            slowQuery.Start();
+            Thread.Sleep(500);
+            var lockedOut = _db.FillDataTableBlocking("SELECT 1", out table);
+            slowQuery.Join();
+            Assert.False(lockedOut.Successful);
 
             Assert.True(_db.CycleDatabaseConnection());
             Assert.Equal(ConnectionState.Open, _db.GetIfxConnectionStatus());
@@ -286,6 +296,7 @@ namespace MessageArchiver.Tests
             Assert.Equal(new[] { "objectid", "rolename" }, dataSet.Tables[0].Columns.Cast<DataColumn>().Select(c => c.ColumnName));
             Assert.Equal(2, dataSet.Tables[0].Rows.Count);
             Assert.False(_db.FillDataSetSortedColumnNamesBackground("vw_Role", "0", out dataSet));
+            Assert.True(_db.FillDataSetSortedColumnNamesBackground("vw_Role", roleTable, out dataSet));
 
             string columnsTable = _db.GetSingleValueFromQuery("SELECT 'syscolumns'::regclass::oid");
             Assert.True(_db.FillDataSetSortedColumnNamesBlocking("syscolumns", columnsTable, out dataSet, true).Successful);
