@@ -91,10 +91,10 @@ namespace MessageArchiver
                 
                 //make sure the zip object is new if it has been previously used
                 compressedZipFile.NewZip(pPathToNewZip); 
-                foreach(string boy in pLocalFileNames)
+                foreach(string fName in pLocalFileNames)
                 {
                     //can add an entire "file" or directory to the zip obj
-                    compressedZipFile.AppendOneFileOrDir(boy); 
+                    compressedZipFile.AppendOneFileOrDir(fName); 
                 }
                 //compress them all
                 if (compressedZipFile.WriteZipAndClose() == false) 

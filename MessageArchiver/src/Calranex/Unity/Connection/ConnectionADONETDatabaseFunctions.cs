@@ -2209,14 +2209,14 @@ namespace Calranex.Unity.Connection
                 }
             }
             pDataSet.Clear();
-            using (var adapter = new IfxCommand(pQueryString, _iFxConnection))
+            using (var comm = new IfxCommand(pQueryString, _iFxConnection))
             {
                 foreach (var param in pParams)
                 {
                     var tmpParam = new IfxParameter("", IfxType.NVarChar) { Value = param };
-                    adapter.Parameters.Add(tmpParam);
+                    comm.Parameters.Add(tmpParam);
                 }
-                using (var da = new IfxDataAdapter(adapter))
+                using (var da = new IfxDataAdapter(comm))
                 {
                     try
                     {
@@ -2226,7 +2226,7 @@ namespace Calranex.Unity.Connection
                     {
                         returnValue.ErrorDetails = e.Message;
                         returnValue.Successful = false;
-                        returnValue.SqlQuery = GetFullSQLQueryWithParams(pQueryString, adapter);
+                        returnValue.SqlQuery = GetFullSQLQueryWithParams(pQueryString, comm);
                         Logger.Log("(error) in FillDataSetBlocking on ConnectionOBECDatabaseFunctions:" + e.Message, true, true);
                         CycleDatabaseConnection();
                         return returnValue;
