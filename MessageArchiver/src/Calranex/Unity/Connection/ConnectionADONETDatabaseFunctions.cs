@@ -700,8 +700,7 @@ namespace Calranex.Unity.Connection
             {
                 do
                 {
-                    var tmp = new ConnectionObject(dataReader["DisplayName"].ToString(), dataReader["ObjectID"].ToString());
-                    pComboBox.Items.Add(tmp);
+                    pComboBox.Items.Add(new ConnectionObject(dataReader["DisplayName"].ToString(), dataReader["ObjectID"].ToString()));
                 } while (dataReader.Read());
                 pComboBox.SelectedIndex = 0;
             }
@@ -1380,8 +1379,7 @@ namespace Calranex.Unity.Connection
                 myCommand.CommandText = pQueryString;
                 foreach (var param in pParams)
                 {
-                    var tmpParam = new IfxParameter("", IfxType.NVarChar) { Value = param };
-                    myCommand.Parameters.Add(tmpParam);
+                    myCommand.Parameters.Add(new IfxParameter("", IfxType.NVarChar) { Value = param });
                 }
 
                 try
@@ -1567,8 +1565,7 @@ namespace Calranex.Unity.Connection
             _command.CommandText = pCountQueryString;
             foreach (var param in pParams)
             {
-                var tmpParam = new IfxParameter("", IfxType.NVarChar) { Value = param };
-                _command.Parameters.Add(tmpParam);
+                _command.Parameters.Add(new IfxParameter("", IfxType.NVarChar) { Value = param });
             }
             int returnInt;
             try
@@ -1627,8 +1624,7 @@ namespace Calranex.Unity.Connection
             _command.CommandText = pQueryString;
             foreach (var param in pParams)
             {
-                var tmpParam = new IfxParameter("", IfxType.NVarChar) { Value = param };
-                _command.Parameters.Add(tmpParam);
+                _command.Parameters.Add(new IfxParameter("", IfxType.NVarChar) { Value = param });
             }
             try
             {
@@ -1677,8 +1673,7 @@ namespace Calranex.Unity.Connection
             _command.CommandText = pQueryString;
             foreach (var param in pParams)
             {
-                var tmpParam = new IfxParameter("", IfxType.NVarChar) { Value = param };
-                _command.Parameters.Add(tmpParam);
+                _command.Parameters.Add(new IfxParameter("", IfxType.NVarChar) { Value = param });
             }
             int returnInt;
             try
@@ -2138,8 +2133,7 @@ namespace Calranex.Unity.Connection
                     }
                     else
                     {
-                        var tmpParam = new IfxParameter("", IfxType.NVarChar) { Value = param };
-                        _command.Parameters.Add(tmpParam);
+                        _command.Parameters.Add(new IfxParameter("", IfxType.NVarChar) { Value = param });
                     }
                 }
                 try
@@ -2150,7 +2144,7 @@ namespace Calranex.Unity.Connection
                 {
                     if (Debugger.IsAttached) { Debugger.Break(); }
                     returnValue.Successful = false;
-                    returnValue.ErrorDetails = "" + e.ToString();
+                    returnValue.ErrorDetails = e.ToString();
                     returnValue.SqlQuery = GetFullSQLQueryWithParams(pQueryString, _command);
                     Logger.Log("(error) in FillDataReader on ConnectionOBECDatabaseFunctions:" + e.Message, true, true);
                     CycleDatabaseConnection();
@@ -2213,8 +2207,7 @@ namespace Calranex.Unity.Connection
             {
                 foreach (var param in pParams)
                 {
-                    var tmpParam = new IfxParameter("", IfxType.NVarChar) { Value = param };
-                    comm.Parameters.Add(tmpParam);
+                    comm.Parameters.Add(new IfxParameter("", IfxType.NVarChar) { Value = param });
                 }
                 using (var da = new IfxDataAdapter(comm))
                 {
